@@ -20,6 +20,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
     using Texture2D = Microsoft.Xna.Framework.Graphics.Texture2D;
     using Controllers;
 
+    using Game = HelloWorld.Game;
     using Media = HelloWorld.Models.Media;
     using Score = HelloWorld.Models.Score;
     using Shooter = HelloWorld.Models.Shooter;

@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FarseerPhysics.HelloWorld.Models;
+using FarseerPhysics.HelloWorld.Scenes;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace FarseerPhysics.HelloWorld.Tests
+{
+    public class ScreenTests
+    {
+        private static TestGame Game => GameDriver.Game;
+
+        private static int MenuEntry()
+        {
+            return (int)typeof(MenuScene).GetField("activeMenuEntry", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(HelloWorld.Game.CurrentScene);
+        }
+
+        [Fact]
+        public void TheGameOpensOnTheIntroWhichGoesToTheMenuAfterFiveSecondsOrOnEscape()
+        {
+            GameDriver.Run(() =>
+            {
+                Assert.IsType<IntroScene>(GameDriver.FirstScene);
+
+                GameDriver.Show(SceneType.Intro);
+                Game.Seconds(4.9);
+                Assert.IsType<IntroScene>(HelloWorld.Game.CurrentScene);
+                Game.Seconds(0.2);
+                Assert.IsType<MenuScene>(HelloWorld.Game.CurrentScene);
+
+                GameDriver.Show(SceneType.Intro);
+                GameDriver.Press(Keys.Escape);
+                Assert.IsType<MenuScene>(HelloWorld.Game.CurrentScene);
+            });
+        }
+
+        [Fact]
+        public void TheMenuSelectionWrapsAndEnterOrSpacePicksTheEntry()
+        {
+            GameDriver.Run(() =>
+            {
+                GameDriver.Show(SceneType.Menu);
+                while (MenuEntry() != 0)
+                    GameDriver.Press(Keys.Down);
+
+                GameDriver.Press(Keys.Up);
+                Assert.Equal(3, MenuEntry());
+                GameDriver.Press(Keys.Down);
+                Assert.Equal(0, MenuEntry());
+
+                GameDriver.Press(Keys.Down);
+                GameDriver.Press(Keys.Down);
+                GameDriver.Press(Keys.Space);
+                Assert.IsType<CreditsScene>(HelloWorld.Game.CurrentScene);
+
+                GameDriver.Show(SceneType.Menu);
+                GameDriver.Press(Keys.Down);
+                Assert.Equal(3, MenuEntry());
+                Game.ExitRequested = false;
+                GameDriver.Press(Keys.Enter);
+                Game.RunOneFrame();
+                Assert.True(Game.ExitRequested);
+            });
+        }
+
+        [Fact]
+        public void CreditsAndHighscoreGoBackToTheMenuOnEscape()
+        {
+            GameDriver.Run(() =>
+            {
+                foreach (var scene in new[] { SceneType.Credits, SceneType.Highscore })
+                {
+                    GameDriver.Show(scene);
+                    Game.Frames(2);
+                    GameDriver.Press(Keys.Escape);
+                    Assert.IsType<MenuScene>(HelloWorld.Game.CurrentScene);
+                }
+            });
+        }
+
+        [Fact]
+        public void TheGameOverScreenAsksForANameThatGoesIntoTheTableOfTheTenBest()
+        {
+            GameDriver.Run(() =>
+            {
+                Assert.Equal(new PlayerScorePair[0], GameDriver.HighscoreAtStart.GetHighscore());
+                Assert.True(File.Exists("highscore.xml"));
+
+                AskAfterGameOver(120, "Anna\n");
+                Assert.IsType<HighscoreScene>(HelloWorld.Game.CurrentScene);
+                AskAfterGameOver(80, "\n");
+                AskAfterGameOver(500, "");
+                Assert.Equal(new[] { "Anna:120", "player:80" }, Table());
+
+                for (int score = 10; score < 90; score += 10)
+                    AskAfterGameOver(score, "Crew\n");
+                Assert.Equal(10, Table().Length);
+
+                string before = GameDriver.Output.ToString();
+                AskAfterGameOver(10, "Late\n");
+                Assert.DoesNotContain("new highscore", GameDriver.Output.ToString().Substring(before.Length));
+
+                AskAfterGameOver(90, "Bert\n");
+                Assert.Equal("Anna:120", Table()[0]);
+                Assert.Equal("Bert:90", Table()[1]);
+                Assert.Contains("<Player>Bert</Player>", File.ReadAllText("highscore.xml"));
+            });
+        }
+
+        [Fact]
+        public void TheMenuMusicKeepsPlayingTheGameHasItsOwnAndGameOverStopsIt()
+        {
+            GameDriver.Run(() =>
+            {
+                GameDriver.Show(SceneType.Menu);
+                Assert.Equal("IntroMenuMusic", Microsoft.Xna.Framework.Media.MediaPlayer.Queue.ActiveSong.Name);
+                GameDriver.Show(SceneType.Game, 0);
+                Assert.Equal("GameMusic", Microsoft.Xna.Framework.Media.MediaPlayer.Queue.ActiveSong.Name);
+                Assert.Equal(Microsoft.Xna.Framework.Media.MediaState.Playing, Microsoft.Xna.Framework.Media.MediaPlayer.State);
+                Console.SetIn(new StringReader(""));
+                GameDriver.Show(SceneType.GameOver);
+                Assert.Equal(Microsoft.Xna.Framework.Media.MediaState.Stopped, Microsoft.Xna.Framework.Media.MediaPlayer.State);
+            });
+        }
+
+        /// <summary>
+        /// Shows the game-over screen with the score and lets it go on to the highscore screen,
+        /// answering the name prompt with the input given.
+        /// </summary>
+        private static void AskAfterGameOver(int score, string input)
+        {
+            HelloWorld.Game.Score = score;
+            Console.SetIn(new StringReader(input));
+            GameDriver.Show(SceneType.GameOver);
+            Game.Seconds(2.1);
+        }
+
+        private static string[] Table()
+        {
+            var highscore = (Highscore)typeof(HighscoreScene).GetField("highscore", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(GameDriver.Scene<HighscoreScene>());
+            return highscore.GetHighscore().Take(10).Select(entry => entry.Player + ":" + entry.Score).ToArray();
+        }
+    }
+}
