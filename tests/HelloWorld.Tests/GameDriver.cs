@@ -161,14 +161,21 @@ namespace FarseerPhysics.HelloWorld.Tests
         }
 
         /// <summary>
-        /// Moves the mouse and presses or lets go of its left button on the X display.
+        /// Moves the mouse in the window, and presses or lets go of its left button on the X display.
         /// </summary>
         public static void Mouse(int x, int y, string button = null)
         {
-            var bounds = Game.Window.ClientBounds;
-            var arguments = $"mousemove {bounds.X + x} {bounds.Y + y}" + (button == null ? "" : " " + button + " 1");
-            using (var xdotool = Process.Start("xdotool", arguments))
-                xdotool.WaitForExit();
+            Microsoft.Xna.Framework.Input.Mouse.SetPosition(x, y);
+            if (button != null)
+            {
+                using (var xdotool = Process.Start("xdotool", button + " 1"))
+                    xdotool.WaitForExit();
+                System.Threading.Thread.Sleep(50);
+            }
+
+            // The game's own loop takes the window's events, which also brings the pointer up to date.
+            var platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+            platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
         }
     }
 }
