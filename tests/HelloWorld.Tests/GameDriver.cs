@@ -40,6 +40,7 @@ namespace FarseerPhysics.HelloWorld.Tests
             {
                 total += Frame;
                 gameTime = new GameTime(total, Frame);
+                FrameworkDispatcher.Update();
                 Update(gameTime);
             }
             BeginDraw();
