@@ -9,8 +9,8 @@
 //     <PathItem Name="mast"><Property Name="join1" Item="hero" /></PathItem>
 //   </Layer>
 // </Level>
-// A TextureItem may also give Origin (default: the texture's centre), TintColor ("r g b a") and
-// Visible; a Property gives either a string Value or the name of an Item.
+// A TextureItem may also give Origin (default: the texture's centre); a Property gives either a
+// string Value or the name of an Item.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -52,15 +52,12 @@ namespace GLEED2D
                     if (element.Name == "TextureItem")
                     {
                         var texture = content.Load<Texture2D>((string)element.Attribute("Texture"));
-                        var tint = ReadVector4(element, "TintColor");
                         item = new TextureItem
                         {
                             Texture = texture,
                             Origin = ReadVector(element, "Origin", new Vector2(texture.Width, texture.Height) / 2),
                             Rotation = (float?)element.Attribute("Rotation") ?? 0,
-                            Scale = ReadVector(element, "Scale", Vector2.One),
-                            TintColor = tint.HasValue ? new Color(tint.Value) : Color.White,
-                            Visible = (bool?)element.Attribute("Visible") ?? true
+                            Scale = ReadVector(element, "Scale", Vector2.One)
                         };
                     }
                     else if (element.Name == "RectangleItem")
@@ -109,21 +106,13 @@ namespace GLEED2D
 
         private static Vector2 ReadVector(XElement element, string name, Vector2 defaultValue)
         {
-            var values = ReadFloats(element, name);
-            return values == null ? defaultValue : new Vector2(values[0], values[1]);
-        }
-
-        private static Vector4? ReadVector4(XElement element, string name)
-        {
-            var values = ReadFloats(element, name);
-            return values == null ? (Vector4?)null : new Vector4(values[0], values[1], values[2], values[3]);
-        }
-
-        private static float[] ReadFloats(XElement element, string name)
-        {
             var attribute = element.Attribute(name);
-            return attribute?.Value.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+            if (attribute == null)
+                return defaultValue;
+
+            var values = attribute.Value.Split(' ', StringSplitOptions.RemoveEmptyEntries)
                 .Select(value => float.Parse(value, CultureInfo.InvariantCulture)).ToArray();
+            return new Vector2(values[0], values[1]);
         }
     }
 }
