@@ -128,6 +128,16 @@ namespace FarseerPhysics.HelloWorld.Tests
             done.Task.GetAwaiter().GetResult();
         }
 
+        /// <summary>
+        /// A private field of the game's own classes, read as the game holds it.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public static int MenuEntry => Field<int>(HelloWorld.Game.CurrentScene, "activeMenuEntry");
+
         public static T Scene<T>()
         {
             var scenes = (Dictionary<SceneType, Scene>)typeof(HelloWorld.Game)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.HelloWorld.Models;
@@ -22,14 +21,9 @@ namespace FarseerPhysics.HelloWorld.Tests
 
         private static GameScene Scene => (GameScene)HelloWorld.Game.CurrentScene;
 
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
         private static TextureItem Item(string name)
         {
-            return (TextureItem)Field<Level>(Scene, "level").getItemByName(name);
+            return (TextureItem)GameDriver.Field<Level>(Scene, "level").getItemByName(name);
         }
 
         /// <summary>
@@ -40,7 +34,7 @@ namespace FarseerPhysics.HelloWorld.Tests
             Body body = null;
             var item = Item(name);
             if (item != null)
-                Field<Dictionary<Item, Body>>(Scene, "itemBodyMap").TryGetValue(item, out body);
+                GameDriver.Field<Dictionary<Item, Body>>(Scene, "itemBodyMap").TryGetValue(item, out body);
             return body;
         }
 
@@ -62,7 +56,7 @@ namespace FarseerPhysics.HelloWorld.Tests
         /// </summary>
         private static void Aim(double angle, bool fire = false)
         {
-            var canon = Item("heroCanon").Position + new Microsoft.Xna.Framework.Vector2(Field<float>(Scene, "cameraPosition"), 0);
+            var canon = Item("heroCanon").Position + new Microsoft.Xna.Framework.Vector2(GameDriver.Field<float>(Scene, "cameraPosition"), 0);
             int x = (int)(canon.X + 200 * Math.Cos(angle)), y = (int)(canon.Y + 200 * Math.Sin(angle));
             GameDriver.Mouse(x, y, fire ? "mousedown" : null);
             Game.Frames(1);
@@ -70,7 +64,7 @@ namespace FarseerPhysics.HelloWorld.Tests
             Game.Frames(1);
         }
 
-        private static int BallsInFlight => Field<Shooter>(Scene, "heroShooter").GetAmmo().Count();
+        private static int BallsInFlight => GameDriver.Field<Shooter>(Scene, "heroShooter").GetAmmo().Count();
 
         [Fact]
         public void ANewGameFromTheMenuPlaysLevelZeroWithTheCameraOnTheShip()
@@ -78,12 +72,12 @@ namespace FarseerPhysics.HelloWorld.Tests
             GameDriver.Run(() =>
             {
                 GameDriver.Show(SceneType.Menu);
-                while ((int)typeof(MenuScene).GetField("activeMenuEntry", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HelloWorld.Game.CurrentScene) != 0)
+                while (GameDriver.MenuEntry != 0)
                     GameDriver.Press(Keys.Down);
                 HelloWorld.Game.Score = 99;
                 GameDriver.Press(Keys.Enter);
 
-                Assert.Equal("level0.xml", Field<string>(Scene, "levelPath"));
+                Assert.Equal("level0.xml", GameDriver.Field<string>(Scene, "levelPath"));
                 Assert.Equal(new[] { 10, 0, 0 }, new[] { HelloWorld.Game.Health, HelloWorld.Game.ShotsFired, HelloWorld.Game.Score });
 
                 float start = Item("hero").Position.X;
@@ -91,7 +85,7 @@ namespace FarseerPhysics.HelloWorld.Tests
                 Game.Seconds(1.5);
                 float sailed = Item("hero").Position.X;
                 Assert.True(sailed > start + 150, "D sails right");
-                Assert.Equal(200 - sailed, Field<float>(Scene, "cameraPosition"), 10f);
+                Assert.Equal(200 - sailed, GameDriver.Field<float>(Scene, "cameraPosition"), 10f);
 
                 GameDriver.Hold(Keys.A);
                 Game.Seconds(2);
@@ -133,7 +127,7 @@ namespace FarseerPhysics.HelloWorld.Tests
                 Assert.Equal(5, HelloWorld.Game.Score);
 
                 var masses = new[] { Body("enemy1").Mass, Body("enemy1Flag").Mass };
-                var hits = Field<Dictionary<Item, float>>(Scene, "itemHits");
+                var hits = GameDriver.Field<Dictionary<Item, float>>(Scene, "itemHits");
                 double angle = -0.3;
                 int hitCount = 0;
                 while (Body("enemy1") != null && angle > -1.3)
@@ -225,7 +219,7 @@ namespace FarseerPhysics.HelloWorld.Tests
                 int health = int.Parse(figures.Groups[1].Value);
                 Assert.Equal(new[] { health * 10, health * 10 }, new[] { int.Parse(figures.Groups[2].Value), int.Parse(figures.Groups[3].Value) });
                 Assert.Equal(5 * 3 + 10 + health * 10, HelloWorld.Game.Score);
-                Assert.Equal("level1.xml", Field<string>(Scene, "levelPath"));
+                Assert.Equal("level1.xml", GameDriver.Field<string>(Scene, "levelPath"));
 
                 GameDriver.Show(SceneType.Game, 4);
                 int score = HelloWorld.Game.Score;

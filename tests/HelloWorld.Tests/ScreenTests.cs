@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using FarseerPhysics.HelloWorld.Models;
 using FarseerPhysics.HelloWorld.Scenes;
 using Microsoft.Xna.Framework.Input;
@@ -12,12 +11,6 @@ namespace FarseerPhysics.HelloWorld.Tests
     public class ScreenTests
     {
         private static TestGame Game => GameDriver.Game;
-
-        private static int MenuEntry()
-        {
-            return (int)typeof(MenuScene).GetField("activeMenuEntry", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(HelloWorld.Game.CurrentScene);
-        }
 
         [Fact]
         public void TheGameOpensOnTheIntroWhichGoesToTheMenuAfterFiveSecondsOrOnEscape()
@@ -44,13 +37,13 @@ namespace FarseerPhysics.HelloWorld.Tests
             GameDriver.Run(() =>
             {
                 GameDriver.Show(SceneType.Menu);
-                while (MenuEntry() != 0)
+                while (GameDriver.MenuEntry != 0)
                     GameDriver.Press(Keys.Down);
 
                 GameDriver.Press(Keys.Up);
-                Assert.Equal(3, MenuEntry());
+                Assert.Equal(3, GameDriver.MenuEntry);
                 GameDriver.Press(Keys.Down);
-                Assert.Equal(0, MenuEntry());
+                Assert.Equal(0, GameDriver.MenuEntry);
 
                 GameDriver.Press(Keys.Down);
                 GameDriver.Press(Keys.Down);
@@ -59,7 +52,7 @@ namespace FarseerPhysics.HelloWorld.Tests
 
                 GameDriver.Show(SceneType.Menu);
                 GameDriver.Press(Keys.Down);
-                Assert.Equal(3, MenuEntry());
+                Assert.Equal(3, GameDriver.MenuEntry);
                 Game.ExitRequested = false;
                 GameDriver.Press(Keys.Enter);
                 Game.RunOneFrame();
@@ -142,8 +135,7 @@ namespace FarseerPhysics.HelloWorld.Tests
 
         private static string[] Table()
         {
-            var highscore = (Highscore)typeof(HighscoreScene).GetField("highscore", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(GameDriver.Scene<HighscoreScene>());
+            var highscore = GameDriver.Field<Highscore>(GameDriver.Scene<HighscoreScene>(), "highscore");
             return highscore.GetHighscore().Select(entry => entry.Player + ":" + entry.Score).ToArray();
         }
     }
