@@ -39,7 +39,7 @@ namespace FarseerPhysics.HelloWorld.Tests
         }
 
         /// <summary>
-        /// Sails right until the ship is past x, then brakes.
+        /// Sails right until the ship is past x, then brakes until it stops.
         /// </summary>
         private static void SailTo(float x)
         {
@@ -47,7 +47,8 @@ namespace FarseerPhysics.HelloWorld.Tests
             while (Item("hero").Position.X < x)
                 Game.Frames(5);
             GameDriver.Hold(Keys.A);
-            Game.Seconds(0.5);
+            while (Body("hero").LinearVelocity.X > 0)
+                Game.Frames(1);
             GameDriver.Hold();
         }
 
@@ -121,6 +122,8 @@ namespace FarseerPhysics.HelloWorld.Tests
             GameDriver.Run(() =>
             {
                 GameDriver.Show(SceneType.Game, 0);
+                // The other enemy's balls would reach the ship and the coins here; they are another test's subject.
+                GameDriver.Field<List<Shooter>>(Scene, "shooters").ForEach(shooter => shooter.Unload());
                 HelloWorld.Game.Score = 0;
                 SailTo(650);
                 Assert.Null(Body("coin1"));
@@ -128,7 +131,7 @@ namespace FarseerPhysics.HelloWorld.Tests
 
                 var masses = new[] { Body("enemy1").Mass, Body("enemy1Flag").Mass };
                 var hits = GameDriver.Field<Dictionary<Item, float>>(Scene, "itemHits");
-                double angle = -0.3;
+                double angle = -0.8;
                 int hitCount = 0;
                 while (Body("enemy1") != null && angle > -1.3)
                 {
