@@ -155,6 +155,16 @@ namespace FarseerPhysics.HelloWorld.Tests
         }
 
         /// <summary>
+        /// Shows the menu, which keeps its last selection, and moves the selection to the first entry.
+        /// </summary>
+        public static void ShowMenuOnFirstEntry()
+        {
+            Show(SceneType.Menu);
+            while (MenuEntry != 0)
+                Press(Keys.Down);
+        }
+
+        /// <summary>
         /// Holds the keys for one frame, then lets them go for one.
         /// </summary>
         public static void Press(params Keys[] keys)

@@ -72,9 +72,7 @@ namespace FarseerPhysics.HelloWorld.Tests
         {
             GameDriver.Run(() =>
             {
-                GameDriver.Show(SceneType.Menu);
-                while (GameDriver.MenuEntry != 0)
-                    GameDriver.Press(Keys.Down);
+                GameDriver.ShowMenuOnFirstEntry();
                 HelloWorld.Game.Score = 99;
                 GameDriver.Press(Keys.Enter);
 

@@ -36,9 +36,7 @@ namespace FarseerPhysics.HelloWorld.Tests
         {
             GameDriver.Run(() =>
             {
-                GameDriver.Show(SceneType.Menu);
-                while (GameDriver.MenuEntry != 0)
-                    GameDriver.Press(Keys.Down);
+                GameDriver.ShowMenuOnFirstEntry();
 
                 GameDriver.Press(Keys.Up);
                 Assert.Equal(3, GameDriver.MenuEntry);
