@@ -431,6 +431,8 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 // remove event system registration
                 EventManager.OnGameEvent -= this.EventManager_OnGameEvent;
 
+                this.spriteBatch.Dispose();
+
                 //dispose box2D stuff
                 this.itemBodyMap.Clear();
                 this.world.Clear();
@@ -487,6 +489,12 @@ namespace FarseerPhysics.HelloWorld.Scenes
                         {
                             var textureItem = item as TextureItem;
                             textureItem.Rotation = body.Rotation;
+                        }
+                        else if (item is RectangleItem)
+                        {
+                            // rectangle bodies are created at the rectangle's center, its position is the top left
+                            var rectangleItem = item as RectangleItem;
+                            item.Position -= new Vector2(rectangleItem.Width, rectangleItem.Height) / 2.0f;
                         }
                     }
 
@@ -561,7 +569,10 @@ namespace FarseerPhysics.HelloWorld.Scenes
             {
                 // next Fire!
                 if (this.heroShooter.GetAmmo().Count() >= 3)
+                {
+                    this.oldMouseState = mouseState;
                     return;
+                }
 
                 Game.ShotsFired++;
                 this.heroShooter.Shoot();
@@ -916,7 +927,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 if (textureItem.CustomProperties["type"].value as string == "circle")
                 {
                     body = BodyFactory.CreateCircle(this.world, textureItem.Scale.X * textureItem.Size.X / 128f, 1f);
-                    Vector2 pos = textureItem.Position * textureItem.Scale / MeterInPixels;
+                    Vector2 pos = textureItem.Position / MeterInPixels;
                     body.SetTransform(pos, textureItem.Rotation);
                 }
             }

@@ -49,6 +49,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
 
         public override void Unload()
         {
+            spriteBatch.Dispose();
             spriteBatch = null;
             spriteFont = null;
         }
