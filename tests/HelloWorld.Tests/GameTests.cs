@@ -94,6 +94,21 @@ namespace FarseerPhysics.HelloWorld.Tests
         }
 
         [Fact]
+        public void ALevelFromAPathPlacesAScaledCircleBodyAtItsItem()
+        {
+            GameDriver.Run(() =>
+            {
+                // The scene that Program's level argument starts, shown as the game shows its next scene.
+                var graphics = (Microsoft.Xna.Framework.GraphicsDeviceManager)Game.Services.GetService(typeof(Microsoft.Xna.Framework.IGraphicsDeviceManager));
+                typeof(HelloWorld.Game).GetField("nextScene", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(Game, new GameScene(Game.Content, graphics, Path.Combine(AppContext.BaseDirectory, "tower-hits-chest.xml")));
+                Game.Frames(1);
+
+                Assert.Equal(new Microsoft.Xna.Framework.Vector2(1300, 300), Body("buoy").Position * 64);
+            });
+        }
+
+        [Fact]
         public void TheCannonFollowsTheMouseUpToHorizontalAndFiresAtMostThreeBalls()
         {
             GameDriver.Run(() =>
@@ -166,7 +181,7 @@ namespace FarseerPhysics.HelloWorld.Tests
                 Console.SetIn(new StringReader("Sunk\n"));
                 for (int step = 0; step < 120 && HelloWorld.Game.CurrentScene is GameScene; step++)
                 {
-                    GameDriver.Hold(Item("hero").Position.X < 1100 ? Keys.D : Keys.A);
+                    GameDriver.Hold(Item("hero").Position.X < 1000 ? Keys.D : Keys.A);
                     Game.Seconds(0.25);
                 }
                 GameDriver.Hold();
