@@ -3,7 +3,6 @@ namespace FarseerPhysics.HelloWorld.Scenes
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using System.Threading;
     using System.Xml.Serialization;
     using Dynamics.Joints;
     using Dynamics;
@@ -593,8 +592,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
 
         public override void Draw(GameTime gameTime)
         {
-            Monitor.Enter(this);
-            try
+            lock (this)
             {
                 // if loaded
                 if (this.spriteBatch == null || this.loaded == false)
@@ -736,10 +734,6 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 DrawText(String.Format("Health: {0} - Shots: {1} - Score: {2}", Game.Health, Game.ShotsFired, Game.Score));
                  
                 this.spriteBatch.End();
-            }
-            finally
-            {
-                Monitor.Exit(this);
             }
         }
 
