@@ -234,9 +234,8 @@ namespace FarseerPhysics.HelloWorld.Scenes
             {
                 if (!textureItem.CustomProperties.ContainsKey("collectable"))
                 {
-                    bool needToCollect = this.Combat(textureItem, fixtureB.Body.Mass * 0.05f * amount); 
                     // response to impact
-                    return needToCollect;
+                    return this.Combat(textureItem, fixtureB.Body.Mass * 0.05f * amount);
                 }
                 else
                     if (amount > 0.5)
@@ -294,7 +293,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                     var score = item1.CustomProperties["collectable"].value;
                     int scoreInt = 0;
                     int.TryParse(score as string, out scoreInt);
-                    if (score is string && (string)score == "chest")
+                    if (score as string == "chest")
                         scoreInt = 10;
                     this.CollectItem(item1 as TextureItem, scoreInt);
                 } 
@@ -367,8 +366,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
             this.itemHits[item] += hits;
             if (this.itemHits[item] >= neededHits) // item destroyed
             {
-                bool success = this.DestroyItem(item);
-                return success;
+                return this.DestroyItem(item);
             }
             return true;
         }
@@ -458,8 +456,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 this.cameraPosition = MathHelper.Clamp( -this.hero.Position.X + 200 , float.MinValue, 0);
 
                 // smooth the status update a little bit
-                var elapsedTime = gameTime.ElapsedGameTime;
-                float deltaT = (float) elapsedTime.TotalSeconds;
+                float deltaT = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
                 // Hack hern: as the hero's jumping on the waves -> calmp his velocity (or wonderwoman will be dancing on the waves)
                 if (this.itemBodyMap[this.hero].LinearVelocity.Y > 0)
@@ -651,13 +648,12 @@ namespace FarseerPhysics.HelloWorld.Scenes
                             Scale = new Vector2(0.25f),
                         };
                         // background waves
-                        TextureItem tmp = waves;
                         for (int i = 0; i < 3 ; i++)
                         {
-                            tmp.draw(this.spriteBatch);
-                            tmp.Position = new Vector2(tmp.Position.X + tmp.Size.X * tmp.Scale.X - 5 , tmp.Position.Y);
+                            waves.draw(this.spriteBatch);
+                            waves.Position = new Vector2(waves.Position.X + waves.Size.X * waves.Scale.X - 5 , waves.Position.Y);
                         }
-                        tmp.draw(this.spriteBatch);
+                        waves.draw(this.spriteBatch);
 
 
                         
@@ -686,20 +682,18 @@ namespace FarseerPhysics.HelloWorld.Scenes
                                 Scale = new Vector2(0.25f),
                             };
                             // foreground waves
-                            TextureItem tmp = wave;
                             for (int i = 0; i < 3; i++)
                             {
-                                tmp.draw(this.spriteBatch);
-                                tmp.Position = new Vector2(tmp.Position.X + tmp.Size.X * tmp.Scale.X - 5, tmp.Position.Y);
+                                wave.draw(this.spriteBatch);
+                                wave.Position = new Vector2(wave.Position.X + wave.Size.X * wave.Scale.X - 5, wave.Position.Y);
                             }
-                            tmp.draw(this.spriteBatch);
-                            TextureItem tmp2 = wave2;
+                            wave.draw(this.spriteBatch);
                             for (int i = 0; i < 3; i++)
                             {
-                                tmp2.draw(this.spriteBatch);
-                                tmp2.Position = new Vector2(tmp2.Position.X + tmp2.Size.X * tmp2.Scale.X - 5, tmp2.Position.Y);
+                                wave2.draw(this.spriteBatch);
+                                wave2.Position = new Vector2(wave2.Position.X + wave2.Size.X * wave2.Scale.X - 5, wave2.Position.Y);
                             }
-                            tmp2.draw(this.spriteBatch);
+                            wave2.draw(this.spriteBatch);
                         }
 
                     this.spriteBatch.End(); 
@@ -770,10 +764,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 int bonus = Math.Max(0, Game.Health * 10 - Game.ShotsFired);
 
                 // show level complete dialog
-                string text;
-                var buttons = new List<string>();
-                buttons.Add("Next level");
-                text = "Level complete!\n\n";
+                string text = "Level complete!\n\n";
                 text += String.Format("Remaining ship health: {0} x {1} = {2} points\n", Game.Health, 10, Game.Health * 10);
                 text += String.Format("Penalty for fired shots: {0} points \n", Game.ShotsFired);
                 text += String.Format("Total bonus score: {0}\n", bonus);
@@ -787,14 +778,14 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 Game.Paused = false;
 
                 // start next level
-                var nextLevelIndex = this.levelIndex + 1; ;
+                var nextLevelIndex = this.levelIndex + 1;
                 if (nextLevelIndex == 5)
                     EventManager.FireEvent(new ShowSceneEvent(SceneType.Outro, 0));
                 else
                 {
                     // play sound 
                     Media.PlaySoundEffect(SoundEffectType.LevelWin);
-                    EventManager.FireEvent(new ShowSceneEvent(SceneType.Game, this.levelIndex + 1));
+                    EventManager.FireEvent(new ShowSceneEvent(SceneType.Game, nextLevelIndex));
                 }
 
             }
@@ -858,8 +849,6 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 // game ended
                 if (item == this.heroCanon)
                 {
-                    var buttons = new List<string>();
-                    buttons.Add("Continue");
                     Game.Paused = true;
                     System.Windows.Forms.MessageBox.Show("The ship canon was destroyed! You are defenseless!", "Angry Pirates");
                     Game.Paused = false;
