@@ -64,7 +64,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
             // make sure the game is not accidentially paused
             Game.Paused = false;
             // default status
-            Game.Health = 10;
+            Game.Health = GameConfig.PlayerHealth;
             Game.ShotsFired = 0;
 
             EventManager.OnGameEvent += this.EventManager_OnGameEvent;
@@ -129,7 +129,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
 
             var fixedAngleJointHero = JointFactory.CreateFixedAngleJoint(this.world, this.itemBodyMap[this.hero]);
             fixedAngleJointHero.Softness = 0.993f;
-            this.heroShooter = new Shooter(this.world, this.heroCanon, this.itemBodyMap[this.heroCanon], -1, 3);
+            this.heroShooter = new Shooter(this.world, this.heroCanon, this.itemBodyMap[this.heroCanon], -1, GameConfig.SimultaneousPlayerShots);
 
             foreach (var item in physicsLayer.Items)
             {
@@ -241,7 +241,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                     if (amount > 0.5)
                     {
                         // collectables can be collected even slower than combat
-                        int score = 10;
+                        int score = GameConfig.ChestScore;
                         if (textureItem.CustomProperties["collectable"].value as string == "chest" || int.TryParse(textureItem.CustomProperties["collectable"].value as string, out score))
                             this.CollectItem(textureItem, score);
                     }
@@ -294,7 +294,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                     int scoreInt = 0;
                     int.TryParse(score as string, out scoreInt);
                     if (score as string == "chest")
-                        scoreInt = 10;
+                        scoreInt = GameConfig.ChestScore;
                     this.CollectItem(item1 as TextureItem, scoreInt);
                 } 
                 else if (item1.CustomProperties.ContainsKey("enemy") && ammoCollission.shooterBody == this.itemBodyMap[this.heroCanon])
@@ -351,7 +351,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
 
         private bool Combat(TextureItem item)
         {   
-            float amount = item == this.heroCanon ? 0.2f : 1f;
+            float amount = item == this.heroCanon ? 0.2f : GameConfig.HitsPerShot;
             return Combat(item, amount);
         }
 
@@ -564,7 +564,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
             if (mouseState.LeftButton == ButtonState.Pressed && this.oldMouseState.LeftButton == ButtonState.Released)
             {
                 // next Fire!
-                if (this.heroShooter.GetAmmo().Count() >= 3)
+                if (this.heroShooter.GetAmmo().Count() >= GameConfig.SimultaneousPlayerShots)
                 {
                     this.oldMouseState = mouseState;
                     return;
@@ -761,11 +761,11 @@ namespace FarseerPhysics.HelloWorld.Scenes
             if (item.CustomProperties["collectable"].value as string == "chest")
             {
                 // check how many points the player can get for the chest
-                int bonus = Math.Max(0, Game.Health * 10 - Game.ShotsFired);
+                int bonus = Math.Max(0, Game.Health * GameConfig.ScorePerHealth - Game.ShotsFired);
 
                 // show level complete dialog
                 string text = "Level complete!\n\n";
-                text += String.Format("Remaining ship health: {0} x {1} = {2} points\n", Game.Health, 10, Game.Health * 10);
+                text += String.Format("Remaining ship health: {0} x {1} = {2} points\n", Game.Health, GameConfig.ScorePerHealth, Game.Health * GameConfig.ScorePerHealth);
                 text += String.Format("Penalty for fired shots: {0} points \n", Game.ShotsFired);
                 text += String.Format("Total bonus score: {0}\n", bonus);
                 Game.Score += bonus;
@@ -774,12 +774,12 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 Media.PlaySoundEffect(SoundEffectType.Chest);
 
                 Game.Paused = true;
-                System.Windows.Forms.MessageBox.Show(text, "Angry Pirates");
+                System.Windows.Forms.MessageBox.Show(text, GameConfig.GameName);
                 Game.Paused = false;
 
                 // start next level
                 var nextLevelIndex = this.levelIndex + 1;
-                if (nextLevelIndex == 5)
+                if (nextLevelIndex == GameConfig.TotalLevelCount)
                     EventManager.FireEvent(new ShowSceneEvent(SceneType.Outro, 0));
                 else
                 {
@@ -850,7 +850,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 if (item == this.heroCanon)
                 {
                     Game.Paused = true;
-                    System.Windows.Forms.MessageBox.Show("The ship canon was destroyed! You are defenseless!", "Angry Pirates");
+                    System.Windows.Forms.MessageBox.Show("The ship canon was destroyed! You are defenseless!", GameConfig.GameName);
                     Game.Paused = false;
                     EventManager.FireEvent(new ShowSceneEvent(SceneType.GameOver, 0));
                     
@@ -884,7 +884,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
         /// <param name="body"></param>
         private void AddScore(TextureItem item, Body body)
         {
-            int score = (int) Math.Round(body.Mass * 5);
+            int score = (int) Math.Round(body.Mass * GameConfig.ScorePerMass);
             this.AddScore(item, score);
         }
 

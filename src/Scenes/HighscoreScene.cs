@@ -36,7 +36,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 // the current score beats its lowest. With fewer than ten entries even a score of
                 // zero qualifies.
                 if(highscore.GetHighscore().Count() == 0 || highscore.GetHighscore().Min(x => x.Score) < Game.Score ||
-                    highscore.GetHighscore().Count() < 10)
+                    highscore.GetHighscore().Count() < GameConfig.HighscoreEntries)
                 {
                     // Game.Paused stays set while the modal form is open, so Update ignores the
                     // keyboard during name entry.
@@ -44,7 +44,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
 
                     var inputValueForm = new InputValueForm();
 
-                    string name = inputValueForm.ShowModal("Angry Pirates", "You reached a new highscore! Please enter your name:", "player");
+                    string name = inputValueForm.ShowModal(GameConfig.GameName, "You reached a new highscore! Please enter your name:", "player");
 
                     Game.Paused = false;
 
@@ -115,7 +115,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
             DrawText("Highscore\n", 2);
 
             // Only the first ten entries in the table's order are shown.
-            foreach (var item in highscore.GetHighscore().Take(10))
+            foreach (var item in highscore.GetHighscore().Take(GameConfig.HighscoreEntries))
             {
                 TextHelper.TextColor = Color.White;
                 DrawText(item.Player, item.Score.ToString(), 250);

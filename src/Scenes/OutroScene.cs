@@ -38,7 +38,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
             elapsedTime = 0;
 
             // Increase game score
-            Game.Score += 500;
+            Game.Score += GameConfig.BonusForWinning;
 
             // Stop music
             Models.Media.StopMusic();
@@ -85,9 +85,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
 
             // Draw text
             TextHelper.TextColor = Color.Red;
-            // The 500 here is written separately from the bonus added in Load; both must change
-            // together.
-            DrawText("You won the game! You earn " + 500 + " bonus points!", 2);
+            DrawText("You won the game! You earn " + GameConfig.BonusForWinning + " bonus points!", 2);
 
             TextHelper.TextColor = Color.White;
             TextHelper.InitialHeight = deviceManager.GraphicsDevice.Viewport.Height - 20;
