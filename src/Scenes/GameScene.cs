@@ -29,7 +29,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
     public class GameScene : Scene
     {
         #region Public Methods and Operators
-        private const string Text = "Press A or D to navigate the ship - Use the mouse to aim and fire the canon";
+        private const string HelpText = "Press A or D to navigate the ship - Use the mouse to aim and fire the canon";
 
         /// <summary>
         /// Constructor for levelPath
@@ -159,8 +159,8 @@ namespace FarseerPhysics.HelloWorld.Scenes
                     }
                     else
                     {
-                        Vector2 size = (rectangleItem.Position + new Vector2(rectangleItem.Width, rectangleItem.Height) / 2.0f) / MeterInPixels;
-                        var body = BodyFactory.CreateRectangle(this.world, rectangleItem.Width / MeterInPixels, rectangleItem.Height / MeterInPixels, 1f, size);
+                        Vector2 center = (rectangleItem.Position + new Vector2(rectangleItem.Width, rectangleItem.Height) / 2.0f) / MeterInPixels;
+                        var body = BodyFactory.CreateRectangle(this.world, rectangleItem.Width / MeterInPixels, rectangleItem.Height / MeterInPixels, 1f, center);
                         body.IsStatic = true;
                         this.ParseBodyProperties(item, body);
 
@@ -283,27 +283,27 @@ namespace FarseerPhysics.HelloWorld.Scenes
             if (args is AmmoCollissionEvent)
             {
                 AmmoCollissionEvent ammoCollission = args as AmmoCollissionEvent;
-                Item item1 = this.itemBodyMap.FirstOrDefault(x => x.Value == ammoCollission.collissionBody).Key;
-                if (item1 == null)
+                Item hitItem = this.itemBodyMap.FirstOrDefault(x => x.Value == ammoCollission.collissionBody).Key;
+                if (hitItem == null)
                     return;
                 
                 //collectable?
-                if (item1.CustomProperties.ContainsKey("collectable"))
+                if (hitItem.CustomProperties.ContainsKey("collectable"))
                 {
-                    var score = item1.CustomProperties["collectable"].value;
+                    var score = hitItem.CustomProperties["collectable"].value;
                     int scoreInt = 0;
                     int.TryParse(score as string, out scoreInt);
                     if (score as string == "chest")
                         scoreInt = GameConfig.ChestScore;
-                    this.CollectItem(item1 as TextureItem, scoreInt);
+                    this.CollectItem(hitItem as TextureItem, scoreInt);
                 } 
-                else if (item1.CustomProperties.ContainsKey("enemy") && ammoCollission.shooterBody == this.itemBodyMap[this.heroCanon])
+                else if (hitItem.CustomProperties.ContainsKey("enemy") && ammoCollission.shooterBody == this.itemBodyMap[this.heroCanon])
                 {
-                    if (!this.Combat(item1 as TextureItem))
+                    if (!this.Combat(hitItem as TextureItem))
                         return;     
                 }
                 //hero or break something connected with hero => lose health
-                else if (item1 == this.hero)
+                else if (hitItem == this.hero)
                 {
                     Game.Health--;
                     if (Game.Health <= 0)
@@ -311,24 +311,24 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 }
                 else
                 {
-                    bool collectCanon = false;
+                    bool canonHit = false;
                     for (var jointEdge = this.itemBodyMap[this.heroCanon].JointList; jointEdge != null; jointEdge = jointEdge.Next)
                     {
-                        if (this.itemBodyMap.FirstOrDefault(y => y.Value == jointEdge.Other).Key == item1)
-                            collectCanon = true;
+                        if (this.itemBodyMap.FirstOrDefault(y => y.Value == jointEdge.Other).Key == hitItem)
+                            canonHit = true;
                     }
-                    collectCanon |= item1 == this.heroCanon;
-                    if (collectCanon)
+                    canonHit |= hitItem == this.heroCanon;
+                    if (canonHit)
                         this.Combat(this.heroCanon);
 
-                    bool collectHero = false;
+                    bool heroPartHit = false;
                     for (var jointEdge = this.itemBodyMap[this.hero].JointList; jointEdge != null; jointEdge = jointEdge.Next)
                     {
-                        if (this.itemBodyMap.FirstOrDefault(y => y.Value == jointEdge.Other).Key == item1)
-                            collectHero = true;
+                        if (this.itemBodyMap.FirstOrDefault(y => y.Value == jointEdge.Other).Key == hitItem)
+                            heroPartHit = true;
                     }
-                    if (collectHero)
-                        this.Combat(item1 as TextureItem);                        
+                    if (heroPartHit)
+                        this.Combat(hitItem as TextureItem);                        
                 }
             }
         }
@@ -461,8 +461,8 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 // Hack hern: as the hero's jumping on the waves -> calmp his velocity (or wonderwoman will be dancing on the waves)
                 if (this.itemBodyMap[this.hero].LinearVelocity.Y > 0)
                 {
-                    Vector2 dynApp = new Vector2(0, -this.itemBodyMap[this.hero].LinearVelocity.Y);
-                    this.itemBodyMap[this.hero].ApplyLinearImpulse(dynApp);
+                    Vector2 counterImpulse = new Vector2(0, -this.itemBodyMap[this.hero].LinearVelocity.Y);
+                    this.itemBodyMap[this.hero].ApplyLinearImpulse(counterImpulse);
                 }
 
                 // do box2D physic calculations
@@ -556,10 +556,10 @@ namespace FarseerPhysics.HelloWorld.Scenes
 
             MouseState mouseState = Mouse.GetState();
 
-            var newCanonRotation = Vector2.Transform(this.heroCanon.Position, this.viewMatrix);
-            Vector2 distance = new Vector2(MathHelper.Clamp(mouseState.X - newCanonRotation.X, 0, float.MaxValue), mouseState.Y - newCanonRotation.Y);
-            Vector2 v2 = Vector2.Normalize(distance) * -1;
-            this.heroCanon.Rotation = MathHelper.Clamp((float)Math.Asin(Vector2.Dot(v2, new Vector2(0, -1))), -7, 0);
+            var canonScreenPosition = Vector2.Transform(this.heroCanon.Position, this.viewMatrix);
+            Vector2 distance = new Vector2(MathHelper.Clamp(mouseState.X - canonScreenPosition.X, 0, float.MaxValue), mouseState.Y - canonScreenPosition.Y);
+            Vector2 mouseToCanon = Vector2.Normalize(distance) * -1;
+            this.heroCanon.Rotation = MathHelper.Clamp((float)Math.Asin(Vector2.Dot(mouseToCanon, new Vector2(0, -1))), -7, 0);
 
             if (mouseState.LeftButton == ButtonState.Pressed && this.oldMouseState.LeftButton == ButtonState.Released)
             {
@@ -619,7 +619,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                             foreach (var body in shooter.GetAmmo())
                             {
                                 var ammoSize = new Vector2(this.ammoTexture.Bounds.Width, this.ammoTexture.Bounds.Height);
-                                TextureItem ammoTexture = new TextureItem
+                                TextureItem ammoItem = new TextureItem
                                 {
                                     Visible = true,
                                     TintColor = Color.White,
@@ -629,7 +629,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
                                     Rotation = (body.UserData as Ammo).Angle,
                                     Scale = new Vector2((body.UserData as Ammo).Scale) * 2 * GameScene.MeterInPixels / ammoSize,
                                 };
-                                ammoTexture.draw(this.spriteBatch);
+                                ammoItem.draw(this.spriteBatch);
                             }
                         }
                     }
@@ -703,7 +703,7 @@ namespace FarseerPhysics.HelloWorld.Scenes
 
                 this.spriteBatch.Begin();
                 TextHelper.InitialHeight = 10;
-                DrawText(Text, 1);
+                DrawText(HelpText, 1);
 
                 // draw scoring animation
                 foreach (var item in this.scoreAnimation.ToList())
@@ -858,18 +858,18 @@ namespace FarseerPhysics.HelloWorld.Scenes
                 }
 
                 // calculate additional scoring for breaken canon
-                bool breakenByHero = false;
+                bool connectedToHero = false;
                 var heroBody = this.itemBodyMap[this.hero];
                 if (heroBody != null)
                 {
                     for (var jointEdge = heroBody.JointList; jointEdge != null; jointEdge = jointEdge.Next)
                     {
                         if (jointEdge.Other == body)
-                            breakenByHero = true;
+                            connectedToHero = true;
                     }
 
                     // not connected to the hero -> show bonus
-                    if (!breakenByHero)
+                    if (!connectedToHero)
                         this.AddScore(item, body);
                 }
                 this.world.RemoveBody(body);
